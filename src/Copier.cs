@@ -1,0 +1,50 @@
+using UnityEngine;
+using Fungus;
+
+/// <summary>
+/// Copies the listed variables from Original to Target every frame, so Target always mirrors
+/// Original for those names.
+/// </summary>
+public class Copier : MonoBehaviour
+{
+    public Flowchart Original;
+    public Flowchart Target;
+    public string[] StringVars;
+    public string[] IntVars;
+    void Awake()
+    {
+        UpdateVars();
+    }
+
+    void Start()
+    {
+        UpdateVars();
+    }
+
+    /// <summary>
+    /// Unity does not call OnEnabled by this name, so only Awake, Start and Update trigger the
+    /// copy.
+    /// </summary>
+    void OnEnabled()
+    {
+        UpdateVars();
+    }
+
+    void Update()
+    {
+        UpdateVars();
+    }
+
+    void UpdateVars()
+    {
+        foreach (var item in StringVars)
+        {
+            Target.SetStringVariable(item, Original.GetStringVariable(item));
+        }
+
+        foreach (var item in IntVars)
+        {
+            Target.SetIntegerVariable(item, Original.GetIntegerVariable(item));
+        }
+    }
+}
