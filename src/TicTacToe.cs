@@ -6,10 +6,6 @@ using Fungus;
 using UnityEngine;
 using UnityEngine.UI;
 
-public enum Direction {
-    Top, Down, Left, Right
-}
-
 /// <summary>
 /// Tic-tac-toe against the computer. The AI wins when it can, blocks the player 8 times in 10, and
 /// otherwise prefers the centre, then corners, then edges.
