@@ -1,0 +1,16 @@
+// The host's part: builds the scene as Unity would load it, then plays the host events read from
+// standard input, one a line; at the end of input the game quits.
+using System;
+using UnityEngine;
+
+public static class Program
+{
+    public static void Main()
+    {
+        Scene.Build();
+        string line;
+        while ((line = Console.ReadLine()) != null)
+            Events.Do(line);
+        Engine.Quit();
+    }
+}
