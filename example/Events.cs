@@ -51,6 +51,9 @@ public static class Events
             default:
                 throw new ArgumentException("unknown event: " + line);
         }
+        // A player's action takes a frame, so what it destroyed is gone before the next one.
+        if (w[0] == "open" || w[0] == "close" || w[0] == "click" || w[0] == "send")
+            Engine.Frame();
     }
 
     static float Number(string s)

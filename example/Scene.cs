@@ -108,7 +108,7 @@ public static partial class Scene
             Part(girl, "Background", "room|", new[] { "room", "beach", "club" }, new[] { 0, 40, 80 }, new[] { 0, 0, 2 }),
             Part(girl, "Hair", "short|", new[] { "short", "long", "braids" }, new[] { 0, 30, 60 }, new[] { 0, 0, 1 }),
             Part(girl, "Accessories", "", new[] { "glasses", "bow", "earrings" }, new[] { 20, 20, 30 }, new[] { 0, 0, 0 }),
-            Part(girl, "Costume", "", new[] { "dress", "school", "swimsuit" }, new[] { 50, 70, 90 }, new[] { 0, 1, 3 }),
+            Part(girl, "Costume", "casual|", new[] { "casual", "dress", "school", "swimsuit" }, new[] { 0, 50, 70, 90 }, new[] { 0, 0, 1, 3 }),
         };
         var hair = clothes.avatarParts[1];
         clothes.avatarParts[2].Multiselect = true;
