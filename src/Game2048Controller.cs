@@ -68,9 +68,8 @@ public class Game2048Controller : MonoBehaviour
 			if (time <= 0)
 			{
 				time = 0;
-				// Time running out ends the round with winner still None, which gives the flat
-				// reward of 10.
-				End();
+				// Time running out ends the round as lost, through the same check as a move.
+				StartCoroutine(TestEnd());
 			}
 		}
 	}
@@ -138,7 +137,7 @@ public class Game2048Controller : MonoBehaviour
 			bestScore = score.Value;
 			SavedPrefs.SetInt (GameTarget + "-bestScore", bestScore);
 		}
-		// Win is the fallback block, so a timeout runs Win with reward 10.
+		// Win is the fallback block, with reward 10, when the round ends with no winner.
 		string block = Win;
 		if (winner == Player.Human)
 		{

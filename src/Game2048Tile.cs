@@ -23,9 +23,8 @@ public class Game2048Tile : MonoBehaviour{
     {
         Num = NewNum;
         Label.text = Num + string.Empty;
-        // Integer division makes this 0 below 2048 and 1 at 2048, so the colour only ever jumps
-        // between StartColor and TargetColor.
-        Image.color = Color.Lerp (StartColor, TargetColor, Num / 2048	);
+        // The colour runs from StartColor toward TargetColor as the value grows up to 2048.
+        Image.color = Color.Lerp (StartColor, TargetColor, Num / 2048f	);
     }
 
     public override string ToString()

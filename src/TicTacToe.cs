@@ -172,6 +172,7 @@ public class TicTacToeController : MonoBehaviour {
 
     void Restart() {
         winner = Player.None;
+        time = 0;
         // Each game start adds one to the total games count, including games later given up.
         totalScore.Change(1f);
         SavedPrefs.SetInt("TTTtotal", totalScore.Value);
