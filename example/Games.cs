@@ -10,6 +10,9 @@ public static partial class Scene
         Build2048(root);
         BuildSudoku(root);
         BuildTicTacToe(root);
+        BuildMemory(root);
+        BuildMath(root);
+        BuildMagicSquare(root);
     }
 
     /// <summary>A game's flowchart: each ending pays "gameReward" through Change Balance.</summary>
@@ -103,5 +106,70 @@ public static partial class Scene
         game.Error = "Error";
         game.Surrendered = "Surrendered";
         Button("GiveUpTicTacToe", panel, () => game.Close(false));
+    }
+
+    static void BuildMemory(GameObject root)
+    {
+        var panel = Obj("Memory", root, false);
+        var game = Add<MemoryGameController>(panel);
+        game.GameFlowchart = GameChart("MemoryChart", root);
+        game.RelationsController = relations;
+        game.Sprites = new Sprite[8];
+        for (int i = 0; i < game.Sprites.Length; i++)
+            game.Sprites[i] = Blank("picture" + (i + 1));
+        game.GameField = new MemoryGameCard[12];
+        for (int i = 0; i < game.GameField.Length; i++)
+        {
+            var button = Button("Card", panel, () => { });
+            var card = Add<MemoryGameCard>(button.gameObject);
+            card.Button = button;
+            card.Background = button.GetComponent<Image>();
+            card.Image = Add<Image>(Obj("Picture", button.gameObject));
+            card.CardBack = Blank("card-back");
+            card.CardWhite = Blank("card-white");
+            game.GameField[i] = card;
+        }
+        game.Timer = Label("MemoryTimer", panel);
+        game.Win = "Win";
+        game.Lose = "Lose";
+        game.Surrendered = "Surrendered";
+        Button("GiveUpMemory", panel, () => game.Close(false));
+    }
+
+    static void BuildMath(GameObject root)
+    {
+        var panel = Obj("MathGame", root, false);
+        var game = Add<MathGameController>(panel);
+        game.GameFlowchart = GameChart("MathChart", root);
+        game.RelationsController = relations;
+        game.Timer = Label("MathTimer", panel);
+        game.Task = Label("MathTask", panel);
+        game.Score = Label("MathScore", panel);
+        game.BestScore = Label("MathBestScore", panel);
+        game.NumButtons = new Button[4];
+        for (int i = 0; i < game.NumButtons.Length; i++)
+        {
+            int index = i;
+            game.NumButtons[i] = Button("Answer", panel, () => game.OnNumClick(index));
+            Label("AnswerText", game.NumButtons[i].gameObject);
+        }
+        game.Win = "Win";
+        game.Lose = "Lose";
+        game.Surrendered = "Surrendered";
+        Button("GiveUpMath", panel, () => game.Close(false));
+    }
+
+    static void BuildMagicSquare(GameObject root)
+    {
+        var panel = Obj("MagicSquare", root, false);
+        var game = Add<MagicSquareController>(panel);
+        game.FocusFlowchart = Chart("Focus", root);
+        game.CardsContainer = (RectTransform)Obj("FocusCards", panel, true, new Vector2(990, 1100)).transform;
+        game.Symbols = "★ ☀ ☂ ☘ ♠ ♣ ♥ ♦ ♪ ☯";
+        var cardObject = Obj("FocusCard", prefabs, true, new Vector2(90, 90));
+        var card = Add<MagicSquareCard>(cardObject);
+        card.Symbol = Label("FocusSymbol", cardObject);
+        card.Number = Label("FocusNumber", cardObject);
+        game.CardPrefab = card;
     }
 }
