@@ -109,7 +109,9 @@ public static class Events
                 else if (c is Image)
                     Console.WriteLine(o.name + ": image " + Name(((Image)c).sprite) + " " + ((Image)c).color + " fill " + Format(((Image)c).fillAmount));
                 else if (c is SpriteRenderer)
-                    Console.WriteLine(o.name + ": sprite " + Name(((SpriteRenderer)c).sprite) + " " + ((SpriteRenderer)c).color);
+                    Console.WriteLine(o.name + ": sprite " + Name(((SpriteRenderer)c).sprite) + " " + ((SpriteRenderer)c).color + " at " + o.transform.position);
+                else if (c is Animator)
+                    Console.WriteLine(o.name + ": animator " + string.Join(", ", ((Animator)c).Parameters.Select(p => p.Key + "=" + p.Value)));
                 else if (c is Button)
                     Console.WriteLine(o.name + ": button " + (((Button)c).interactable ? "pressable" : "not pressable"));
             }

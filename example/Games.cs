@@ -13,6 +13,9 @@ public static partial class Scene
         BuildMemory(root);
         BuildMath(root);
         BuildMagicSquare(root);
+        BuildMolot(root);
+        BuildTier(root);
+        BuildCleaning(root);
     }
 
     /// <summary>A game's flowchart: each ending pays "gameReward" through Change Balance.</summary>
@@ -171,5 +174,104 @@ public static partial class Scene
         card.Symbol = Label("FocusSymbol", cardObject);
         card.Number = Label("FocusNumber", cardObject);
         game.CardPrefab = card;
+    }
+
+    static Command Close(Flowchart chart, GameObject panel)
+    {
+        return Cmd<SetActive>(chart, c => c.targetGameObject = panel);
+    }
+
+    static void BuildMolot(GameObject root)
+    {
+        var panel = Obj("Molot", root, false);
+        var game = Add<MolotController>(panel);
+        game.CinemaFlowchart = Chart("Cinema", root);
+        Block(game.CinemaFlowchart, "DefeatSound");
+        Block(game.CinemaFlowchart, "FailMolot");
+        Block(game.CinemaFlowchart, "VictoryMolot", Close(game.CinemaFlowchart, panel));
+        game.boys = new BoyController[4];
+        for (int i = 0; i < game.boys.Length; i++)
+        {
+            var boyObject = Obj("BoySeat", panel);
+            var boy = Add<BoyController>(boyObject);
+            boy.Animator = Add<Animator>(boyObject);
+            boy.Head = Add<CapsuleCollider2D>(Obj("Head", boyObject));
+            boy.Head.enabled = false;
+            Add<BoyClip>(boyObject).Boy = boy;
+            Button("Boy", boyObject, () => game.OnClickBoy(boy));
+            game.boys[i] = boy;
+        }
+    }
+
+    static void BuildTier(GameObject root)
+    {
+        var panel = Obj("Tier", root, false);
+        var game = Add<TierController>(panel);
+        game.ParkFlowchart = Chart("Park", root);
+        foreach (var block in new[] { "ShotSound", "DefeatSound", "TireWin", "TireFail" })
+            Block(game.ParkFlowchart, block);
+        game.AimContainer = Obj("AimContainer", panel);
+        game.Aim = Obj("Aim", game.AimContainer);
+        Add<SpriteRenderer>(game.Aim).sprite = Blank("aim");
+        game.AimPointsContainer = Obj("AimPoints", panel);
+        var points = new[] { new Vector3(-1, 0.5f), new Vector3(1, 0.5f), new Vector3(0, -0.8f) };
+        foreach (var point in points)
+            Obj("AimPoint", game.AimPointsContainer).transform.localPosition = point;
+        game.Bullets = new GameObject[12];
+        for (int i = 0; i < game.Bullets.Length; i++)
+            game.Bullets[i] = Add<Image>(Obj("Bullet", panel)).gameObject;
+        game.Targets = new Animator[points.Length];
+        for (int i = 0; i < points.Length; i++)
+        {
+            var target = Sprite("Target" + (i + 1), panel);
+            target.tag = "Target";
+            target.transform.localPosition = points[i];
+            Add<CapsuleCollider2D>(target.gameObject);
+            game.Targets[i] = Add<Animator>(target.gameObject);
+        }
+        Button("Fire", panel, game.Fire);
+    }
+
+    static void BuildCleaning(GameObject root)
+    {
+        var panel = Obj("Cleaning", root, false);
+        var game = Add<CleaningController>(panel);
+        game.CafeFlowchart = Chart("Cafe", root);
+        Block(game.CafeFlowchart, "CompleteCleaning", Close(game.CafeFlowchart, panel));
+        Block(game.CafeFlowchart, "EndCleaning");
+        game.Levels = new CleaningLevel[2];
+        for (int l = 0; l < game.Levels.Length; l++)
+        {
+            var level = Add<CleaningLevel>(Obj("Level" + (l + 1), panel));
+            level.Markers = new Collider2D[3];
+            for (int m = 0; m < level.Markers.Length; m++)
+            {
+                var marker = Sprite("L" + (l + 1) + "Marker" + (m + 1), level.gameObject);
+                marker.tag = "Target";
+                marker.transform.localPosition = new Vector3(m * 4 - 4, l * 4 - 2);
+                level.Markers[m] = Add<CapsuleCollider2D>(marker.gameObject);
+            }
+            game.Levels[l] = level;
+        }
+        var napkinRenderer = Sprite("Napkin", panel);
+        napkinRenderer.transform.localPosition = new Vector3(0, -10);
+        var napkin = Add<Napkin>(napkinRenderer.gameObject);
+        Add<CapsuleCollider2D>(napkin.gameObject);
+        napkin.Controller = game;
+        napkin.Arrows = Sprite("Arrows", panel).gameObject;
+        Button("TakeNapkin", panel, napkin.StartDrag);
+    }
+}
+
+/// <summary>
+/// Stands in for the boy's animation clip: while "Showed" is true the head is up, and its collider on.
+/// </summary>
+public class BoyClip : MonoBehaviour
+{
+    public BoyController Boy;
+
+    void Update()
+    {
+        Boy.Head.enabled = Boy.Animator.GetBool("Showed");
     }
 }

@@ -80,3 +80,19 @@ namespace Fungus
         public MusicManager MusicManager { get; } = new MusicManager();
     }
 }
+
+namespace Fungus
+{
+    /// <summary>Sets a game object active or inactive, as a block's step.</summary>
+    public class SetActive : Command
+    {
+        public GameObject targetGameObject;
+        public bool activeState;
+
+        public override void OnEnter()
+        {
+            targetGameObject.SetActive(activeState);
+            Continue();
+        }
+    }
+}
