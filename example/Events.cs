@@ -110,6 +110,8 @@ public static class Events
                     Console.WriteLine(o.name + ": image " + Name(((Image)c).sprite) + " " + ((Image)c).color + " fill " + Format(((Image)c).fillAmount));
                 else if (c is SpriteRenderer)
                     Console.WriteLine(o.name + ": sprite " + Name(((SpriteRenderer)c).sprite) + " " + ((SpriteRenderer)c).color + " at " + o.transform.position);
+                else if (c is Camera)
+                    Console.WriteLine(o.name + ": camera size " + Format(((Camera)c).orthographicSize) + " at " + o.transform.position);
                 else if (c is Animator)
                     Console.WriteLine(o.name + ": animator " + string.Join(", ", ((Animator)c).Parameters.Select(p => p.Key + "=" + p.Value)));
                 else if (c is Button)
@@ -128,6 +130,9 @@ public static class Events
 
     static string Name(UnityEngine.Object o)
     {
+        var sprite = o as Sprite;
+        if (sprite != null && sprite.texture != null)
+            return "loaded " + sprite.rect.width + "x" + sprite.rect.height;
         return o == null ? "none" : o.name;
     }
 

@@ -21,11 +21,7 @@ public class Copier : MonoBehaviour
         UpdateVars();
     }
 
-    /// <summary>
-    /// Unity does not call OnEnabled by this name, so only Awake, Start and Update trigger the
-    /// copy.
-    /// </summary>
-    void OnEnabled()
+    void OnEnable()
     {
         UpdateVars();
     }

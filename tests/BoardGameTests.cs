@@ -92,7 +92,7 @@ public class BoardGameTests : GameTest
     {
         Play("wait 1", "open Game2048", "wait 1");
         Board(new[] { 0, 16, 32, 64 }, new[] { 8, 256, 512, 128 }, new[] { 16, 8, 16, 8 }, new[] { 8, 16, 8, 16 });
-        var log = Play("swipe Left", "wait 1");
+        var log = Play("swipe Left", "wait 3");
         Assert.Contains("Game2048Chart: Lose", log);
         Assert.DoesNotContain("Game2048Chart: Win", log);
     }

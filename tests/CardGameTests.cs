@@ -98,7 +98,8 @@ public class CardGameTests : GameTest
         Assert.Equal("34", Get<Text>("MathTimer").text);
         for (int i = 0; i < 9; i++)
             Play(Answer(true));
-        Play(Answer(false), Answer(false));
+        Play(Answer(false));
+        Play(Answer(false));
         var log = Play("wait 80");
         Assert.Contains("MathChart: Win", log);
         Assert.Equal("10", Saved("MATH-bestScore"));
@@ -114,7 +115,8 @@ public class CardGameTests : GameTest
         Play("wait 1", "open MathGame", "wait 1");
         for (int i = 0; i < 10; i++)
             Play(Answer(true));
-        Assert.DoesNotContain("MathChart", Play(Answer(false), Answer(false), "wait 1"));
+        Play(Answer(false));
+        Assert.DoesNotContain("MathChart", Play(Answer(false)) + Play("wait 1"));
         var log = Play(Answer(false), "wait 1");
         Assert.Contains("MathChart: Lose", log);
         Assert.False(Events.Object("MathGame").activeSelf);
