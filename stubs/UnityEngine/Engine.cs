@@ -92,7 +92,7 @@ namespace UnityEngine
                 if (go.transform.parent != null)
                     go.transform.parent.children.Remove(go.transform);
                 roots.Remove(go);
-                behaviours.RemoveAll(b => b.gameObject.activeInHierarchy == false && IsUnder(b.transform, go.transform));
+                behaviours.RemoveAll(b => IsUnder(b.transform, go.transform));
             }
             destroyQueue.Clear();
             Input.Clear();

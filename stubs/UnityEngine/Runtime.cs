@@ -121,7 +121,7 @@ namespace UnityEngine
         public static void SetString(string key, string value) { Set(key, value); }
     }
 
-    public enum SystemLanguage { Belarusian, English, French, German, Russian, Spanish, Ukrainian, Unknown }
+    public enum SystemLanguage { Belarusian, English, Russian, Spanish, Ukrainian, Unknown }
 
     public static class Application
     {
@@ -224,11 +224,7 @@ namespace UnityEngine
         }
     }
 
-    public class Renderer : Component
-    {
-    }
-
-    public class SpriteRenderer : Renderer
+    public class SpriteRenderer : Component
     {
         public Sprite sprite;
         public Color color = Color.white;
