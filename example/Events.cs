@@ -1,6 +1,5 @@
 // The host events of PLAN.md "The example": wait, open, close, click, swipe, key, mouse, send, show.
 using System;
-using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using Fungus;

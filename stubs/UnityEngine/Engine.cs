@@ -20,7 +20,7 @@ namespace UnityEngine
         static Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
 
         /// <summary>Seconds of game time per frame.</summary>
-        public static float FrameTime = 1f / 60;
+        const float FrameTime = 1f / 60;
 
         /// <summary>Every error logged since the last Reset (exceptions in messages included).</summary>
         public static List<string> Errors = new List<string>();
@@ -114,11 +114,11 @@ namespace UnityEngine
         }
 
         /// <summary>Sends a message to every active and enabled script, as the engine does each frame.</summary>
-        public static void Broadcast(string message, object value = null)
+        static void Broadcast(string message)
         {
             foreach (var b in behaviours.ToArray())
                 if (b is MonoBehaviour && b.isActiveAndEnabled)
-                    Call(b, message, value);
+                    Call(b, message, null);
         }
 
         /// <summary>The host's side of a quit: OnApplicationQuit to every script.</summary>
@@ -190,7 +190,7 @@ namespace UnityEngine
         }
 
         /// <summary>Calls a message method by name, private ones included; an IEnumerator result runs as a coroutine.</summary>
-        public static object Call(Component target, string name, object value)
+        internal static object Call(Component target, string name, object value)
         {
             var type = target.GetType();
             MethodInfo m;
