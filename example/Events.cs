@@ -1,4 +1,4 @@
-// The host events of PLAN.md "The example": wait, open, close, click, swipe, key, mouse, send, show.
+// The host events of README.md "The example": wait, open, close, click, swipe, key, mouse, send, show.
 using System;
 using System.Globalization;
 using System.Linq;

@@ -8,6 +8,8 @@ public static class Program
     public static void Main()
     {
         Scene.Build();
+        // In Unity a scene starts (Awake, Start, a first frame) before any input.
+        Engine.Frame();
         string line;
         while ((line = Console.ReadLine()) != null)
             Events.Do(line);

@@ -139,9 +139,9 @@ public static partial class Scene
         shop.HairPart = hair;
         shop.ClothesFlowchart = clothesChart;
         foreach (var tab in new[] { "Background", "Hair", "Accessories", "Costume", "HairColor" })
-            Button("Tab" + tab, panel, () => shop.SelectTab(tab));
+            Button("Tab" + tab, panel, () => shop.SelectTab(tab)).onClick.AddListener(gui.HideByButton);
         Button("CloseShop", panel, shop.CloseShop);
-        gui.ByButton = Button("Buy", Engine.Find("Canvas"), shop.ByItem);
+        gui.ByButton = Button("Buy", panel, shop.ByItem);
         gui.ByButton.gameObject.SetActive(false);
 
         var avatar = Add<AvatarPart>(Obj("AvatarPart", root));

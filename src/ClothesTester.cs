@@ -86,7 +86,7 @@ public class ClothesTester : MonoBehaviour
         // animation, otherwise Idle is set to -1.
         bool getState = Character.GetBool("Tentacle");
         Character.SetBool("Tentacle", !getState);
-        if (getState)
+        if (!getState)
             Character.SetInteger("Idle", -1);
         else
             Character.SetInteger("Idle", currentAnimation);

@@ -1,4 +1,6 @@
 using System;
+using System.Net;
+using System.Net.Sockets;
 using System.Text.RegularExpressions;
 using Fungus;
 using UnityEngine;
@@ -36,6 +38,22 @@ public class CoreTests : GameTest
             Restart();
             Assert.Equal(1, Var("Start", "time"));
         }
+    }
+
+    [Fact]
+    public void J1_DailyCheck_GoesByTheServersClockNotTheDevices()
+    {
+        PlayerPrefs.SetInt("lastTime", (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds());
+        using (var server = new UdpClient(new IPEndPoint(IPAddress.Loopback, 123)))
+        {
+            server.ReceiveAsync().ContinueWith(request =>
+            {
+                var reply = NtpServer.Reply(request.Result.Buffer, DateTime.UtcNow.AddDays(2));
+                server.Send(reply, reply.Length, request.Result.RemoteEndPoint);
+            });
+            Restart();
+        }
+        Assert.Equal(0, Var("Start", "time"));
     }
 
     [Fact]

@@ -159,9 +159,9 @@ public class HelperTests : GameTest
         Assert.True(animator.enabled);
         Play("click Tentacles");
         Assert.True(animator.GetBool("Tentacle"));
-        Assert.Equal(1, animator.Parameters["Idle"]);
-        Play("click Tentacles");
         Assert.Equal(-1, animator.Parameters["Idle"]);
+        Play("click Tentacles");
+        Assert.Equal(1, animator.Parameters["Idle"]);
     }
 
     [Fact]

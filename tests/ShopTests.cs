@@ -124,13 +124,19 @@ public class ShopTests : GameTest
     }
 
     [Fact]
-    public void ClosingAfterPreviewsInTwoParts_UndoesBoth_AndNeverSavesAPreviewAsWorn()
+    public void ClosingAfterPreviewsInSeveralParts_UndoesThem_ATabSwitchHidesBuy_AndNeverSavesAPreviewAsWorn()
     {
         Play("wait 1", "click Earn60", "open Shop", "click Preview(Clone) 2", "click TabAccessories", "click Preview(Clone) 1");
         Assert.False(Worn("beach"));
         Assert.True(Worn("room"));
         Assert.True(Worn("glasses"));
+        Play("click TabCostume", "click Preview(Clone) 2", "click TabBackground");
+        Assert.False(Events.Object("Buy").activeSelf);
         Play("click CloseShop");
+        Assert.Equal(70, Var("Main", "currentBalance"));
+        Assert.Null(Saved("bying-Background"));
+        Assert.Empty(Engine.Errors);
+        Assert.False(Worn("dress"));
         Assert.False(Worn("glasses"));
         Assert.True(Worn("room"));
         Assert.Equal("room|", Saved("selected-Background"));
