@@ -44,9 +44,7 @@ public class Game2048Controller : MonoBehaviour
 
 	private void Awake()
 	{
-		// The grid is fixed at 4x4 while the loops use FieldSize, so FieldSize must stay 4 or
-		// indexing goes out of range.
-		GameField = new Game2048Tile[4,4];
+		GameField = new Game2048Tile[FieldSize, FieldSize];
 		Pool = new Queue<Game2048Tile> ();
 		for (int i = 0; i < FieldSize * FieldSize; i++)
 		{
@@ -174,6 +172,12 @@ public class Game2048Controller : MonoBehaviour
 				}
 			}
 		}		
+		// A tile merged away is off the grid until its animation ends, so one left shown by a
+		// round that closed mid-merge goes back to the pool here.
+		foreach (Game2048Tile tile in FieldContainer.GetComponentsInChildren<Game2048Tile>())
+		{
+			BackToPool(tile);
+		}
 
 		canTurn = false;
 		animationsCompleted = false;

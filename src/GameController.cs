@@ -215,7 +215,7 @@ public class GameController : MonoBehaviour
         var ipEndPoint = new IPEndPoint(addresses[0], 123);
         //NTP uses UDP
 
-        var socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
+        using var socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
 
         socket.Connect(ipEndPoint);
 

@@ -37,8 +37,7 @@ public class MathGameController : MonoBehaviour
             time -= Time.fixedDeltaTime;
             if (time <= 0)
             {
-                // FixedUpdate keeps starting TestEnd while time <= 0 until the 0.5 s wait ends, so
-                // End may run more than once.
+                // TestEnd clears gameStarted before its 0.5 s wait, so this starts it once.
                 this.StartCoroutine(TestEnd());
             }
         }
@@ -65,6 +64,11 @@ public class MathGameController : MonoBehaviour
 
     public void OnNumClick(int num)
     {
+        // Answers count only while the round runs, not during the wait after it ends.
+        if (!gameStarted)
+        {
+            return;
+        }
         string ans = NumButtons[num].GetComponentInChildren<Text>().text;
         // Buttons show numbers only, so int.Parse assumes GenerateTask has filled them.
         if (int.Parse(ans) == GOODANSWER)

@@ -181,6 +181,8 @@ public class MemoryGameController : MonoBehaviour {
         this.winner = Player.None;
         time = 0;
         this.gameStarted = false;
+        this.selected = null;
+        this.selectedTimer = 0;
         
         List<Sprite> allImages = new List<Sprite>();
         List<Sprite> selected = new List<Sprite>();

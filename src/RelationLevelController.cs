@@ -35,7 +35,7 @@ public class RelationLevelController : MonoBehaviour
 
     /// <summary>
     /// Picks the highest level whose Range the balance has reached; ranges must be ascending. If
-    /// the balance passes every Range the loop ends with i == Count, one past the last index.
+    /// the balance passes every Range the level is the last index.
     /// </summary>
     private void TestNewContent(bool canShow = true)
     {
@@ -50,6 +50,10 @@ public class RelationLevelController : MonoBehaviour
                 i--;
                 break;
             }
+        }
+        if (i == RelationLevels.Count)
+        {
+            i--;
         }
         // Passing false skips the level-up notice, so startup never announces the level.
         if (canShow && RelationLevel != i)
@@ -87,11 +91,11 @@ public class RelationLevelController : MonoBehaviour
     {
         get
         {
-            // RelationLevel can equal Count after TestNewContent, so the last Range is reused; at
-            // -1 this reads index 0.
-            if (RelationLevel == RelationLevels.Count)
+            // At the last level there is no next one, so its own Range is reused; at -1 this reads
+            // index 0.
+            if (RelationLevel == RelationLevels.Count - 1)
             {
-                return RelationLevels[RelationLevel - 1].Range;
+                return RelationLevels[RelationLevel].Range;
             }
             return RelationLevels[RelationLevel + 1].Range;
         }

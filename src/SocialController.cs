@@ -160,6 +160,9 @@ public class SocialController : MonoBehaviour {
     private void RequestInterstitial() {
         string adUnitId = InterstitialAndroid;
 
+        if (interstitial != null) {
+            interstitial.Destroy();
+        }
         interstitial = new InterstitialAd(adUnitId);
 
         AdRequest request = new AdRequest.Builder()

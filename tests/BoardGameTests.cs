@@ -74,7 +74,7 @@ public class BoardGameTests : GameTest
     }
 
     [Fact]
-    public void Game2048_OneMergePerTilePerSwipe_AndASwipeThatChangesNothingSpawnsNothing()
+    public void Game2048_OneMergePerTilePerSwipe_AndASwipeThatChangesNothingSpawnsNothing_AndGivingUpMidMergeLeavesNoTileBehind()
     {
         Play("wait 1", "open Game2048", "wait 1");
         Board(new[] { 2, 2, 2, 2 }, new[] { 0, 0, 0, 0 }, new[] { 0, 0, 0, 0 }, new[] { 0, 0, 0, 0 });
@@ -85,6 +85,10 @@ public class BoardGameTests : GameTest
         Board(new[] { 2, 0, 0, 0 }, new[] { 4, 0, 0, 0 }, new[] { 0, 0, 0, 0 }, new[] { 0, 0, 0, 0 });
         Play("swipe Left", "wait 1");
         Assert.Equal(2, Tiles());
+
+        Board(new[] { 2, 2, 0, 0 }, new[] { 0, 0, 0, 0 }, new[] { 0, 0, 0, 0 }, new[] { 0, 0, 0, 0 });
+        Play("swipe Left", "click GiveUp2048", "open Game2048", "wait 1");
+        Assert.Equal(2, Events.Object("Field2048").GetComponentsInChildren<Game2048Tile>().Length);
     }
 
     [Fact]

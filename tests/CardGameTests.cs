@@ -54,7 +54,7 @@ public class CardGameTests : GameTest
     }
 
     [Fact]
-    public void Memory_SameCardTwiceTurnsBack_ASinglePickTurnsBackAfterThreeSeconds_TimeoutLoses()
+    public void Memory_SameCardTwiceTurnsBack_ASinglePickTurnsBackAfterThreeSeconds_TimeoutLoses_AndForgetsThePick()
     {
         Play("wait 1", "open Memory", "wait 6");
         Play(ClickCard(0), ClickCard(0), "wait 0.5");
@@ -66,9 +66,14 @@ public class CardGameTests : GameTest
         Play("wait 1");
         Assert.False(FaceUp(3));
 
-        var log = Play("wait 60");
+        var log = Play("wait 54", ClickCard(0), "wait 2");
         Assert.Contains("MemoryChart: Lose", log);
         Assert.False(Events.Object("Memory").activeSelf);
+
+        Play("open Memory", "wait 5.5");
+        int other = Enumerable.Range(1, 11).First(i => i != PairOf(0));
+        Play(ClickCard(other), "wait 0.5");
+        Assert.True(FaceUp(other));
     }
 
     // Mental arithmetic
@@ -110,15 +115,16 @@ public class CardGameTests : GameTest
     }
 
     [Fact]
-    public void Math_TheThirdWrongAnswerEndsTheGame()
+    public void Math_TheThirdWrongAnswerEndsTheGame_AndAnswersAfterTheEndCountForNothing()
     {
         Play("wait 1", "open MathGame", "wait 1");
         for (int i = 0; i < 10; i++)
             Play(Answer(true));
         Play(Answer(false));
         Assert.DoesNotContain("MathChart", Play(Answer(false)) + Play("wait 1"));
-        var log = Play(Answer(false), "wait 1");
+        var log = Play(Answer(false), Answer(true), "wait 1");
         Assert.Contains("MathChart: Lose", log);
+        Assert.Equal(69, Var("MathChart", "gameReward"));
         Assert.False(Events.Object("MathGame").activeSelf);
     }
 

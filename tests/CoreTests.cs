@@ -104,7 +104,7 @@ public class CoreTests : GameTest
     }
 
     [Fact]
-    public void J3_BelowTheFirstRangeIsMinusOne_PastTheLastIsOnePastTheLastIndex()
+    public void J3_BelowTheFirstRangeIsMinusOne_PastTheLastIsTheLastLevel()
     {
         Play("wait 1");
         Get<RelationLevelController>("RelationLevelController").RelationLevels[0].Range = 100;
@@ -115,7 +115,8 @@ public class CoreTests : GameTest
         for (int i = 0; i < 16; i++)
             Play("click Earn60");
         Play("wait 0.1");
-        Assert.Equal("5", Get<Text>("RelationLevel").text);
+        Assert.Equal("4", Get<Text>("RelationLevel").text);
+        Assert.Equal(4, Var("Main", "relationLevel"));
         Assert.Empty(Engine.Errors);
     }
 

@@ -71,6 +71,8 @@ namespace GoogleMobileAds.Api
             loaded = false;
             Debug.Log("Ads: interstitial shown");
         }
+
+        public void Destroy() { loaded = false; }
     }
 
     public class RewardBasedVideoAd
