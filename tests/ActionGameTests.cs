@@ -23,7 +23,7 @@ public class ActionGameTests : GameTest
     }
 
     [Fact]
-    public void J16_Molot_BoysPopUpFasterAndWhackingThemUntilTheEndWins()
+    public void Molot_BoysPopUpFasterAndWhackingThemUntilTheEndWins()
     {
         Play("wait 1", "open Molot", "wait 0.1");
         Assert.Equal(1, Up());
@@ -87,7 +87,7 @@ public class ActionGameTests : GameTest
     }
 
     [Fact]
-    public void J17_Tier_ShotsHitTargetsAndAllHitWins()
+    public void Tier_ShotsHitTargetsAndAllHitWins()
     {
         Play("wait 1", "open Tier", "wait 0.2");
         var log = Shoot(true);
@@ -127,7 +127,7 @@ public class ActionGameTests : GameTest
     }
 
     [Fact]
-    public void J18_Cleaning_TheNapkinFollowsThePointerAndMarkersInOrderCompleteTheLevels()
+    public void Cleaning_TheNapkinFollowsThePointerAndMarkersInOrderCompleteTheLevels()
     {
         Play("wait 1", "open Cleaning", "click TakeNapkin", "mouse 540 960", "wait 0.1");
         var napkin = Events.Object("Napkin");

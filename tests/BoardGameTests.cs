@@ -48,7 +48,7 @@ public class BoardGameTests : GameTest
     }
 
     [Fact]
-    public void J10_2048_SwipesMoveAndMergeSpawnAndWinAtTheTarget()
+    public void Game2048_SwipesMoveAndMergeSpawnAndWinAtTheTarget()
     {
         Play("wait 1", "open Game2048", "wait 1");
         Assert.Equal(2, Tiles());
@@ -159,7 +159,7 @@ public class BoardGameTests : GameTest
     }
 
     [Fact]
-    public void J11_Sudoku_ValidBoardSelectionMarksAndLocksAndAFullBoardWins()
+    public void Sudoku_ValidBoardSelectionMarksAndLocksAndAFullBoardWins()
     {
         Play("wait 1", "open Sudoku", "wait 1");
         var cells = Cells();
@@ -223,7 +223,7 @@ public class BoardGameTests : GameTest
     const Player N = Player.None, H = Player.Human, A = Player.AI;
 
     [Fact]
-    public void J12_TicTacToe_WinLoseDrawAndSurrenderAreCountedAndSaved()
+    public void TicTacToe_WinLoseDrawAndSurrenderAreCountedAndSaved()
     {
         Play("wait 1", "open TicTacToe", "wait 1");
         Field(H, H, N, A, A, N, N, N, N);

@@ -27,7 +27,7 @@ public class CardGameTests : GameTest
     }
 
     [Fact]
-    public void J13_Memory_CardsShownThenHidden_PairsClear_AllClearedWins()
+    public void Memory_CardsShownThenHidden_PairsClear_AllClearedWins()
     {
         Play("wait 1", "open Memory", "wait 1");
         Assert.All(Enumerable.Range(0, 12), i => Assert.True(FaceUp(i)));
@@ -94,7 +94,7 @@ public class CardGameTests : GameTest
     }
 
     [Fact]
-    public void J14_Math_RightAnswersScoreAndAddTimeTenRightWinAndTheBestScoreIsKept()
+    public void Math_RightAnswersScoreAndAddTimeTenRightWinAndTheBestScoreIsKept()
     {
         Play("wait 1", "open MathGame", "wait 1");
         Assert.Equal(4, Answers().Distinct().Count());
@@ -131,7 +131,7 @@ public class CardGameTests : GameTest
     // Focus square
 
     [Fact]
-    public void J15_FocusSquare_NinetyNineCardsAndTheMultiplesOfNineCarryTheFocus()
+    public void FocusSquare_NinetyNineCardsAndTheMultiplesOfNineCarryTheFocus()
     {
         Play("wait 1", "open MagicSquare", "wait 0.1");
         var cards = Events.Object("FocusCards").GetComponentsInChildren<MagicSquareCard>();

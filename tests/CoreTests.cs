@@ -10,7 +10,7 @@ using Xunit;
 public class CoreTests : GameTest
 {
     [Fact]
-    public void J1_StartLoadsBalancesRunsStartAndReadsTheSavedOnesAfterARestart()
+    public void StartLoadsBalancesRunsStartAndReadsTheSavedOnesAfterARestart()
     {
         var log = Play("wait 1", "show Main");
         Assert.Contains("Main: Start", log);
@@ -24,7 +24,7 @@ public class CoreTests : GameTest
     }
 
     [Fact]
-    public void J1_DailyCheck_TimeServerGivesNewDayThenSameDay_NoServerGivesTwo()
+    public void DailyCheck_TimeServerGivesNewDayThenSameDay_NoServerGivesTwo()
     {
         Play("wait 0.1");
         Assert.Equal(2, Var("Start", "time"));
@@ -41,7 +41,7 @@ public class CoreTests : GameTest
     }
 
     [Fact]
-    public void J1_DailyCheck_GoesByTheServersClockNotTheDevices()
+    public void DailyCheck_GoesByTheServersClockNotTheDevices()
     {
         PlayerPrefs.SetInt("lastTime", (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds());
         using (var server = new UdpClient(new IPEndPoint(IPAddress.Loopback, 123)))
@@ -57,7 +57,7 @@ public class CoreTests : GameTest
     }
 
     [Fact]
-    public void J2_ChangeBalance_CoinPopupFliesAndFadesAndTheShownBalanceCatchesUpLater()
+    public void ChangeBalance_CoinPopupFliesAndFadesAndTheShownBalanceCatchesUpLater()
     {
         Play("wait 5");
         Assert.Equal("10  ", Get<Text>("Balance").text);
@@ -74,7 +74,7 @@ public class CoreTests : GameTest
     }
 
     [Fact]
-    public void J2_SpendingLowersOnlyCurrent_SmallChangeSavedFiveSecondsLater()
+    public void SpendingLowersOnlyCurrent_SmallChangeSavedFiveSecondsLater()
     {
         var log = Play("wait 1", "click Spend3", "wait 0.1", "show Coins");
         Assert.Contains("text \"-3\" RGBA(1.000, 0.000, 0.000", log);
@@ -88,7 +88,7 @@ public class CoreTests : GameTest
     }
 
     [Fact]
-    public void J3_CrossingARangeRaisesTheLevelAndOpensTheNewContentWindow()
+    public void CrossingARangeRaisesTheLevelAndOpensTheNewContentWindow()
     {
         Play("wait 1");
         Assert.Equal("0", Get<Text>("RelationLevel").text);
@@ -104,7 +104,7 @@ public class CoreTests : GameTest
     }
 
     [Fact]
-    public void J3_BelowTheFirstRangeIsMinusOne_PastTheLastIsTheLastLevel()
+    public void BelowTheFirstRangeIsMinusOne_PastTheLastIsTheLastLevel()
     {
         Play("wait 1");
         Get<RelationLevelController>("RelationLevelController").RelationLevels[0].Range = 100;
@@ -121,7 +121,7 @@ public class CoreTests : GameTest
     }
 
     [Fact]
-    public void J4_SoundButtonStepsThroughTheIconsWrapsAndSaves()
+    public void SoundButtonStepsThroughTheIconsWrapsAndSaves()
     {
         Play("wait 0.1");
         var icon = Get<Image>("Sound");
@@ -141,7 +141,7 @@ public class CoreTests : GameTest
     }
 
     [Fact]
-    public void J9_BannerInterstitialsAndTheRewardedVideo()
+    public void BannerInterstitialsAndTheRewardedVideo()
     {
         var log = Play("wait 0.1");
         Assert.Contains("Ads: banner hidden", log);
@@ -162,7 +162,7 @@ public class CoreTests : GameTest
     }
 
     [Fact]
-    public void J9_RewardedButtonStaysLockedWithinFiveMinutesOfTheLastReward()
+    public void RewardedButtonStaysLockedWithinFiveMinutesOfTheLastReward()
     {
         int now = (int)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds;
         PlayerPrefs.SetInt("LastRewardedTime", now - 200);

@@ -9,7 +9,7 @@ using Xunit;
 public class HelperTests : GameTest
 {
     [Fact]
-    public void J19_FungusCommandsRunFromTheirBlocks()
+    public void FungusCommandsRunFromTheirBlocks()
     {
         Play("wait 1");
         Assert.Contains("Commands: PositionToMark", Play("click PositionToMark"));
@@ -58,7 +58,7 @@ public class HelperTests : GameTest
     }
 
     [Fact]
-    public void J20_CopierMirrorsTheListedVariables_AlsoWhenEnabledAgain()
+    public void CopierMirrorsTheListedVariables_AlsoWhenEnabledAgain()
     {
         Play("wait 1");
         Get<Flowchart>("Main").SetStringVariable("playerName", "Anna");
@@ -76,7 +76,7 @@ public class HelperTests : GameTest
     }
 
     [Fact]
-    public void J21_SceneHelpers()
+    public void SceneHelpers()
     {
         Play("wait 0.5");
         Assert.Equal("ad-1", Get<SpriteRenderer>("Billboard").sprite.name);
@@ -115,7 +115,7 @@ public class HelperTests : GameTest
     }
 
     [Fact]
-    public void J22_KeySWritesAScreenshot()
+    public void KeySWritesAScreenshot()
     {
         Play("wait 1", "key s");
         Assert.Single(Directory.GetFiles(Dir, "Screenshot*.png"));
@@ -135,7 +135,7 @@ public class HelperTests : GameTest
     }
 
     [Fact]
-    public void J23_ClothesTester_LoadsThePartsStepsAnimationsAndTaps()
+    public void ClothesTester_LoadsThePartsStepsAnimationsAndTaps()
     {
         Directory.CreateDirectory(Path.Combine(Dir, "Clothes"));
         File.WriteAllBytes(Path.Combine(Dir, "Clothes", "Body.png"), Png(300, 500));
@@ -175,7 +175,7 @@ public class HelperTests : GameTest
     }
 
     [Fact]
-    public void J24_UtilEvaluate()
+    public void UtilEvaluate()
     {
         Assert.Equal(14, Util.Evaluate("2+3*4"));
         Assert.Equal(1, Util.Evaluate("7%3"));

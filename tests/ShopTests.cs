@@ -17,7 +17,7 @@ public class ShopTests : GameTest
     }
 
     [Fact]
-    public void J5_ItemsPreviewBuyAndClose()
+    public void ItemsPreviewBuyAndClose()
     {
         Play("wait 1", "click Earn60", "open Shop");
         var buttons = Previews();
@@ -57,7 +57,7 @@ public class ShopTests : GameTest
     }
 
     [Fact]
-    public void J6_HairColourPreviewBuyForFiftyAndUndoOnClose()
+    public void HairColourPreviewBuyForFiftyAndUndoOnClose()
     {
         Play("wait 1", "click Earn60", "open Shop", "click TabHairColor", "click Preview(Clone) 2");
         var brown = new Color32(140, 69, 18, 255);
@@ -75,7 +75,7 @@ public class ShopTests : GameTest
     }
 
     [Fact]
-    public void J7_WornAndBoughtItemsAndColourComeBackAfterARestart()
+    public void WornAndBoughtItemsAndColourComeBackAfterARestart()
     {
         Play("wait 1", "click Earn60", "click Earn60", "open Shop", "click Preview(Clone) 2", "click Buy",
             "click TabHairColor", "click Preview(Clone) 2", "click Buy", "click CloseShop");
@@ -91,7 +91,7 @@ public class ShopTests : GameTest
     }
 
     [Fact]
-    public void J8_AvatarPartKeepsBoughtIdsAcrossARestart()
+    public void AvatarPartKeepsBoughtIdsAcrossARestart()
     {
         Play("wait 0.1");
         var part = Get<AvatarPart>("AvatarPart");
