@@ -69,7 +69,7 @@ public class SudokuController : MonoBehaviour {
     /// </summary>
     List<SudokuButton> GetLine(int mid) {
         List<SudokuButton> line = new List<SudokuButton>();
-        var yid = (int)Mathf.Floor(mid / 9);
+        var yid = mid / 9;
         for (int i = 0; i < 9; i++) {
             var id = yid * 9 + i;
             line.Add(buttons[id]);
@@ -80,15 +80,15 @@ public class SudokuController : MonoBehaviour {
     /// <summary>
     /// Returns the nine cells of the vertical column holding mid; mid 20 gives ids 2, 11, ..., 74.
     /// </summary>
-    List<SudokuButton> GetRow(int mid) {
-        List<SudokuButton> row = new List<SudokuButton>();
-        var yid = (int)Mathf.Floor(mid / 9);
+    List<SudokuButton> GetColumn(int mid) {
+        List<SudokuButton> column = new List<SudokuButton>();
+        var yid = mid / 9;
         var xid = mid - yid * 9;
         for (int i = 0; i < 9; i++) {
             var id = i * 9 + xid;
-            row.Add(buttons[id]);
+            column.Add(buttons[id]);
         }
-        return row;
+        return column;
     }
 
     /// <summary>
@@ -114,7 +114,7 @@ public class SudokuController : MonoBehaviour {
                 lb.UnMark();
             }
         }
-        line = GetRow(mid);
+        line = GetColumn(mid);
         foreach (var lb in line) {
             if (mark) {
                 lb.Mark();
@@ -128,7 +128,7 @@ public class SudokuController : MonoBehaviour {
     /// Swaps two vertical columns. Restart calls it only within one band of three, which keeps the
     /// grid valid.
     /// </summary>
-    public void SwapRows(int x, int x2) {
+    public void SwapColumns(int x, int x2) {
         for (int i = 0; i < 9; i++) {
             var stepA = i * 9 + x;
             var stepB = i * 9 + x2;
@@ -161,7 +161,7 @@ public class SudokuController : MonoBehaviour {
         sb.Select();
 
         // buttons close
-        var yid = (int)Mathf.Floor(sb.Id / 9);
+        var yid = sb.Id / 9;
         var xid = sb.Id - yid * 9;
         foreach (var nb in NumButtons) {
             nb.interactable = true;
@@ -178,8 +178,8 @@ public class SudokuController : MonoBehaviour {
                 NumButtons[buttons[stepA].Num - 1].interactable = false;
             }
         }
-        xid = (int)Mathf.Floor(xid / 3);
-        yid = (int)Mathf.Floor(yid / 3);
+        xid = xid / 3;
+        yid = yid / 3;
         for (int ax = 0; ax < 3; ax++) {
             for (int ay = 0; ay < 3; ay++) {
                 var stepA = yid * 9 * 3 + xid * 3 + ax + ay * 9;
@@ -214,8 +214,8 @@ public class SudokuController : MonoBehaviour {
             winner = Player.AI;
         } else {
             for (int j = 0; j < 9; j++) {
-                var row = GetRow(j);
-                foreach (var nb in row) {
+                var column = GetColumn(j);
+                foreach (var nb in column) {
                     if (nb.Num == 0) {
                         yield break;
                     }
@@ -261,10 +261,10 @@ public class SudokuController : MonoBehaviour {
 
             block = Win;
         } else if (winner == Player.AI) {
-            GameFlowchart.SetIntegerVariable("gameReward", 20 + (int)(RelationsController.RelationLevel / 2));
+            GameFlowchart.SetIntegerVariable("gameReward", 20 + RelationsController.RelationLevel / 2);
             block = Lose;
         } else {
-            GameFlowchart.SetIntegerVariable("gameReward", 20 + (int)(RelationsController.RelationLevel / 2));
+            GameFlowchart.SetIntegerVariable("gameReward", 20 + RelationsController.RelationLevel / 2);
         }
         GameFlowchart.ExecuteBlock(block);
         Close(true);
@@ -285,7 +285,7 @@ public class SudokuController : MonoBehaviour {
             for (int j = 0; j < 9; j++) {
                 var idx = j + (i * 9);
                 // num mod 9 plus 1 keeps each digit in 1..9.
-                buttons[idx].SetNum((num - (int)Mathf.Floor(num / 9) * 9) + 1);
+                buttons[idx].SetNum((num - num / 9 * 9) + 1);
                 num++;
             }
             num += 3;
@@ -297,7 +297,7 @@ public class SudokuController : MonoBehaviour {
             for (int i = 0; i < 9; i++) {
                 var ix = x * 3 + UnityEngine.Random.Range(0, 3);
                 var ix2 = x * 3 + UnityEngine.Random.Range(0, 3);
-                SwapRows(ix, ix2);
+                SwapColumns(ix, ix2);
             }
         }
         for (int y = 0; y < 3; y++) {
@@ -307,7 +307,7 @@ public class SudokuController : MonoBehaviour {
                 SwapLines(iy, iy2);
             }
         }
-        // All cells start as given; SetStatic then opens some of them for the player.
+        // All cells start as given; SetEditable then opens some of them for the player.
         foreach (var sb in buttons) {
             sb.Static = true;
             sb.Button.interactable = false;
@@ -317,15 +317,13 @@ public class SudokuController : MonoBehaviour {
         // Opens four different cells in each line, so 36 of 81 cells are blank.
         for(int i = 0; i < 9; i++) {
             for (int j = 0; j < 4; j++) {
-                var r = -1;
                 var idx = UnityEngine.Random.Range(0, 9);
                 while (rnds.Contains(idx)) {
                     idx = UnityEngine.Random.Range(0, 9);
                 }
                 var stepId = i * 9 + idx;
-                SetStatic(buttons[stepId]);
-                r = idx;
-                rnds.Add(r);
+                SetEditable(buttons[stepId]);
+                rnds.Add(idx);
             }
             rnds.Clear();
         }
@@ -349,9 +347,9 @@ public class SudokuController : MonoBehaviour {
     }
 
     /// <summary>
-    /// Despite the name, this makes a cell editable and empty.
+    /// Makes a cell editable and empty.
     /// </summary>
-    void SetStatic(SudokuButton sb) {
+    void SetEditable(SudokuButton sb) {
         sb.Static = false;
         sb.Button.interactable = true;
         sb.SetNum(0);
