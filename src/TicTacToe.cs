@@ -201,10 +201,10 @@ public class TicTacToeController : MonoBehaviour {
         } else if (winner == Player.AI) {
             tsundereScore.Change(1);
             SavedPrefs.SetInt("TTTtsundere", tsundereScore.Value);
-            GameFlowchart.SetIntegerVariable("gameReward", 5 + (int)(RelationsController.RelationLevel / 2));
+            GameFlowchart.SetIntegerVariable("gameReward", 5 + RelationsController.RelationLevel / 2);
             block = Lose;
         } else {
-            GameFlowchart.SetIntegerVariable("gameReward", 10 + (int)(RelationsController.RelationLevel / 2));
+            GameFlowchart.SetIntegerVariable("gameReward", 10 + RelationsController.RelationLevel / 2);
             block = Standoff;
         }
         PlayerScore.text = playerScore + string.Empty;
@@ -221,11 +221,11 @@ public class TicTacToeController : MonoBehaviour {
         // check vertical
         for (int i = 0; i < 3; i++) {
             var j = 1;
-            Player mid = GameField[i + (j - 1) * 3];
-            Player h = GameField[i + j * 3];
+            Player top = GameField[i + (j - 1) * 3];
+            Player mid = GameField[i + j * 3];
             Player low = GameField[i + (j + 1) * 3];
-            if (h != Player.None && h == mid && h == low) {
-                winner = h;
+            if (mid != Player.None && mid == top && mid == low) {
+                winner = mid;
                 return true;
             }
         }
@@ -233,10 +233,10 @@ public class TicTacToeController : MonoBehaviour {
         // check horizontal
         for (int i = 0; i < 3; i++) {
             var j = 1;
-            Player mid = GameField[(j - 1) + i * 3];
+            Player left = GameField[(j - 1) + i * 3];
             Player c = GameField[j + i * 3];
             Player right = GameField[(j + 1) + i * 3];
-            if (c != Player.None && c == mid && c == right) {
+            if (c != Player.None && c == left && c == right) {
                 winner = c;
                 return true;
             }
@@ -291,11 +291,11 @@ public class TicTacToeController : MonoBehaviour {
 
     IEnumerator Turn(Image image, Sprite sprite, string phraseBlock) {
         var step = 0.01f;
-        var time = 0.4f;
+        var duration = 0.4f;
         image.sprite = sprite;
-        // Raises alpha by step / time each 0.01 s for about 0.4 s, from 0 to about 1.
-        for (var t = time; t >= 0; t -= step) {
-            image.color += new Color(0, 0, 0, step / time);
+        // Raises alpha by step / duration each 0.01 s for about 0.4 s, from 0 to about 1.
+        for (var t = duration; t >= 0; t -= step) {
+            image.color += new Color(0, 0, 0, step / duration);
             yield return new WaitForSeconds(step);
         }
         if (phraseBlock != null) {
