@@ -105,7 +105,7 @@ public class Game2048Controller : MonoBehaviour
 	/// True while any cell is empty or any tile has an equal neighbour. GetTile returns null off
 	/// the board, so edge cells need no special case.
 	/// </summary>
-	private bool HanTurns()
+	private bool HasTurns()
 	{
 		for (int x = 0; x < FieldSize; x++)
 		{
@@ -439,7 +439,7 @@ public class Game2048Controller : MonoBehaviour
 
 		Game2048Tile tile = SpawnTile(x, y); 
 		Color startColor = new Color(0, 0, 0, 0);
-		Color cashColor = tile.Image.color;
+		Color tileColor = tile.Image.color;
 		tile.Image.color = startColor;
 
 		float startTime = Time.time;	
@@ -447,17 +447,17 @@ public class Game2048Controller : MonoBehaviour
 		while (Time.time <= finishTime)
 		{
 			float progress = (Time.time - startTime) / (finishTime - startTime);
-			tile.Image.color = Color.Lerp(startColor, cashColor, progress);
+			tile.Image.color = Color.Lerp(startColor, tileColor, progress);
 			yield return new WaitForEndOfFrame();
 		}
-		tile.Image.color = Color.Lerp(startColor, cashColor, 1);
+		tile.Image.color = Color.Lerp(startColor, tileColor, 1);
 	}
 
 	private IEnumerator TestEnd()
 	{
 		// Losing is checked before winning, so a board that reaches the target with no moves left
 		// counts as a loss.
-		if (time <= 0 || !HanTurns())
+		if (time <= 0 || !HasTurns())
 		{
 			winner = Player.AI;
 			gameStarted = false;

@@ -33,14 +33,14 @@ public class MagicSquareController : MonoBehaviour {
     {
         // Sorting by random keys 0–9 gives a rough shuffle; eight symbols are taken, or fewer if
         // Symbols has fewer.
-        string[] choosedSymbols = symbols.OrderBy(x => Random.Range(0, 10)).Take(8).ToArray();
-        string magicSymbol = choosedSymbols[Random.Range(0, choosedSymbols.Length)];
+        string[] chosenSymbols = symbols.OrderBy(x => Random.Range(0, 10)).Take(8).ToArray();
+        string magicSymbol = chosenSymbols[Random.Range(0, chosenSymbols.Length)];
         FocusFlowchart.SetStringVariable("focus", magicSymbol);
 
         for (int i = 0; i < this.cards.Count; i++)
         {
             MagicSquareCard c = this.cards[i];
-            string symbol = choosedSymbols[Random.Range(0, choosedSymbols.Length)];
+            string symbol = chosenSymbols[Random.Range(0, chosenSymbols.Length)];
             // Multiples of 9 up to 81 always get the focus symbol; other cards may get it by
             // chance too.
             if (isMagic(i + 1))

@@ -28,7 +28,7 @@ public class MathGameController : MonoBehaviour
     private SavedInt fails = new SavedInt(0);
     private Player winner = Player.None;
 
-    private int GOODANSWER = -1;
+    private int goodAnswer = -1;
 
     private void FixedUpdate()
     {
@@ -71,7 +71,7 @@ public class MathGameController : MonoBehaviour
         }
         string ans = NumButtons[num].GetComponentInChildren<Text>().text;
         // Buttons show numbers only, so int.Parse assumes GenerateTask has filled them.
-        if (int.Parse(ans) == GOODANSWER)
+        if (int.Parse(ans) == goodAnswer)
         {
             score.Change(1);
             // Each correct answer adds 5 seconds.
@@ -137,35 +137,34 @@ public class MathGameController : MonoBehaviour
     private void GenerateTask()
     {
         string result = string.Empty;
-        string znak = "+";
+        string sign = "+";
         // The task always starts with 1+1 (answer 2) or 1-1 (answer 0); each extra term is 0 or 1,
         // added or subtracted.
-        this.GOODANSWER = 2;
+        this.goodAnswer = 2;
         if (Random.Range(0, 100) < 50)
         {
-            znak = "-";
-            this.GOODANSWER = 0;
+            sign = "-";
+            this.goodAnswer = 0;
         }
         int firstNum = 1;
         int secondNum = 1;
-        result = firstNum + znak + secondNum;
+        result = firstNum + sign + secondNum;
         // Terms grow with score: 4 at start, 8 at score 10.
         int GapCount = 4 + (int)(score.Value / 2.5f);
         for (int i = 0; i < GapCount; i++)
         {
-            int num = 0;
-            num = Random.Range(0, 2);
+            int num = Random.Range(0, 2);
             if (Random.Range(0, 100) < 50)
             {
-                znak = "-";
-                this.GOODANSWER -= num;
+                sign = "-";
+                this.goodAnswer -= num;
             }
             else
             {
-                znak = "+";
-                this.GOODANSWER += num;
+                sign = "+";
+                this.goodAnswer += num;
             }
-            result += znak + num;
+            result += sign + num;
         }
         Task.text = result + "=?";
         List<int> nums = new List<int>();
@@ -174,7 +173,7 @@ public class MathGameController : MonoBehaviour
         int minMax = Random.Range(-3, 1);
         for (int i = 0; i < this.NumButtons.Length; i++)
         {
-            int num = this.GOODANSWER + (i + minMax);
+            int num = this.goodAnswer + (i + minMax);
             nums.Add(num);
         }
         Util.Shuffle(nums);

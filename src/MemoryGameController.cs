@@ -88,7 +88,7 @@ public class MemoryGameController : MonoBehaviour {
     IEnumerator TestClick(int field)
     {
         // The selected card is kept here because selected may change during the 0.1 s wait.
-        MemoryGameCard selectedCash = this.selected;
+        MemoryGameCard firstCard = this.selected;
         MemoryGameCard tapped = GameField[field];
         if (this.selected == null)
         {
@@ -103,9 +103,9 @@ public class MemoryGameController : MonoBehaviour {
             yield return new WaitForSeconds(0.1f);
             // Tapping the same card again fails because of the reference check, so both are
             // hidden.
-            if (selectedCash != tapped && selectedCash.Image.sprite == tapped.Image.sprite)
+            if (firstCard != tapped && firstCard.Image.sprite == tapped.Image.sprite)
             {
-                selectedCash.gameObject.SetActive(false);
+                firstCard.gameObject.SetActive(false);
                 tapped.gameObject.SetActive(false);
                 this.selected = null;
                 this.selectedTimer = 0;
@@ -113,7 +113,7 @@ public class MemoryGameController : MonoBehaviour {
             else
             {
                 tapped.Hide();
-                selectedCash.Hide();
+                firstCard.Hide();
                 this.selected = null;
             }
         }
@@ -128,16 +128,16 @@ public class MemoryGameController : MonoBehaviour {
         }
         else
         {
-            int cashedTiles = 0;
+            int clearedCards = 0;
             for (int i = 0; i < GameField.Length; i++)
             {
                 // Matched cards are deactivated, so inactive cards count as cleared.
                 if (!GameField[i].gameObject.activeSelf)
                 {
-                    cashedTiles++;
+                    clearedCards++;
                 }
             }
-            if (cashedTiles == GameField.Length)
+            if (clearedCards == GameField.Length)
             {
                 this.winner = Player.Human;
             }

@@ -24,7 +24,7 @@ public class PreviewButton : MonoBehaviour
         }
     }
 
-    public void IsNove()
+    public void ShowNewLabel()
     {
         // The "new" label appears only for items not owned yet.
         if (!hasItem)

@@ -16,31 +16,31 @@ public class SetLocalization : Command {
 
     private string getSystemLanguage()
     {
-        string nackTemp = string.Empty;
+        string languageCode = string.Empty;
         // Matching uses the SystemLanguage enum names, for example "Russian".
         string currentLanguageName = Application.systemLanguage.ToString();
 
         if (currentLanguageName.Equals("English"))
-            nackTemp = "EN";
+            languageCode = "EN";
 
         else if (currentLanguageName.Equals("Russian"))
-            nackTemp = "RU";
+            languageCode = "RU";
 
         else if (currentLanguageName.Equals("Spanish"))
-            nackTemp = "ES";
+            languageCode = "ES";
 
         else if (currentLanguageName.Equals("Ukrainian"))
         {
             // Ukrainian and Belarusian devices get the Russian text.
-            nackTemp = "RU";
+            languageCode = "RU";
         }
         else if (currentLanguageName.Equals("Belarusian"))
         {
-            nackTemp = "RU";
+            languageCode = "RU";
         }
         else
-            nackTemp = "EN";
+            languageCode = "EN";
 
-        return nackTemp;
+        return languageCode;
     }
 }

@@ -33,7 +33,7 @@ public class SocialController : MonoBehaviour {
     bool startUnlockTimer;
 
     bool showBanner = true;
-    int interstetialCount = 2;
+    int interstitialCount = 2;
 
     void Start() {
         RequestBanner();
@@ -174,8 +174,8 @@ public class SocialController : MonoBehaviour {
     public void ShowInterstitial() {
         // The counter starts at 2, so the first call makes it 3 and shows an ad; then every third
         // call. The count grows even when no ad is loaded.
-        interstetialCount++;
-        if (interstetialCount % 3 == 0 && interstitial.IsLoaded()) {
+        interstitialCount++;
+        if (interstitialCount % 3 == 0 && interstitial.IsLoaded()) {
             interstitial.Show();
             // An interstitial can be shown only once, so a new one is requested after each
             // showing.
@@ -186,7 +186,6 @@ public class SocialController : MonoBehaviour {
     private int UnixTime() {
         System.DateTime epochStart = new System.DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
         // Whole seconds since the Unix epoch in UTC; the int cast holds until early 2038.
-        int secondsSinceEpoch = (int)(System.DateTime.UtcNow - epochStart).TotalSeconds;
-        return secondsSinceEpoch;
+        return (int)(System.DateTime.UtcNow - epochStart).TotalSeconds;
     }
 }

@@ -77,15 +77,15 @@ public class TierController : MonoBehaviour {
     }
 
     void TestEnd() {
-        var trgts = 0;
+        var targetsLeft = 0;
         foreach (var t in Targets) {
             if (!t.GetBool("Defeated")) {
-                trgts++;
+                targetsLeft++;
             }
         }
-        if (trgts == 0) {
+        if (targetsLeft == 0) {
             Win();
-        } else if (bullets == 0 || bullets < trgts) {
+        } else if (bullets == 0 || bullets < targetsLeft) {
             Lose();
         }
     }

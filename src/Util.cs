@@ -33,15 +33,15 @@ public static class Util {
     /// so "7%3" gives 1. Bad input gives NaN or an XPath exception.
     /// </summary>
     public static double Evaluate(string expression) {
-        var loDataTable = new System.Xml.XPath.XPathDocument(new System.IO.StringReader("<r/>"));
+        var document = new System.Xml.XPath.XPathDocument(new System.IO.StringReader("<r/>"));
 
-        var loNavigator = loDataTable.CreateNavigator();
+        var navigator = document.CreateNavigator();
 
         var expr = expression;
         // Puts spaces around + - * so "-" is not read as part of an XPath name.
         expr = new Regex(@"([\+\-\*])").Replace(expr, " ${1} ");
         expr = expr.Replace("/", " div ").Replace("%", " mod ");
 
-        return (double)loNavigator.Evaluate(string.Format("number({0})", expr));
+        return (double)navigator.Evaluate(string.Format("number({0})", expr));
     }
 }
