@@ -228,9 +228,7 @@ public class GameController : MonoBehaviour
 
         // The result is the server's transmit time in Unix seconds: reply bytes 40-43 are its whole
         // seconds since 1900, big-endian.
-        long epoch;
-        var Jan1St1970 = new DateTime(1970, 1, 1);
-        epoch = Jan1St1970.Ticks;
+        long epoch = new DateTime(1970, 1, 1).Ticks;
         long seconds = (long)ntpData[40] << 24 | (long)ntpData[41] << 16 | (long)ntpData[42] << 8 | ntpData[43];
         var intPart = (new DateTime(1900, 1, 1).AddSeconds(seconds).Ticks - epoch) / TimeSpan.TicksPerSecond;
 

@@ -72,8 +72,7 @@ public class MolotController : MonoBehaviour {
 	}
     private void ShowBoy()
     {
-        var boys = this.boys.Where(b => !b.Head.enabled);
-        BoyController[] boyArr = boys.ToArray();
+        BoyController[] boyArr = this.boys.Where(b => !b.Head.enabled).ToArray();
         if (boyArr.Length > 0)
         {
             BoyController bc = boyArr[Random.Range(0, boyArr.Length)];

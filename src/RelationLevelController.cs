@@ -40,7 +40,6 @@ public class RelationLevelController : MonoBehaviour
     private void TestNewContent(bool canShow = true)
     {
         int i = 0;
-        i = 0;
         for (; i < RelationLevels.Count; i++)
         {
             // Balance below the first Range gives -1, so 0 is only reached once TotalBalance >=

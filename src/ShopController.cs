@@ -79,7 +79,7 @@ public class ShopController : MonoBehaviour
                 if (item.RelationRange == RelationsController.RelationLevel)
                 {
                     // new
-                    newPreview.IsNove();
+                    newPreview.ShowNewLabel();
                 }
                 buttons.Add(newPreview);
             }
@@ -90,9 +90,7 @@ public class ShopController : MonoBehaviour
                 //color
                 for (int i = 0; i < type.Colors.Count; i++)
                 {
-                    // Copies i so each colour closure keeps its own index.
-                    int h = i;
-                    Color color = type.Colors[h];
+                    Color color = type.Colors[i];
                     PreviewButton newPreview = Instantiate(PreviewPrefab, this.ButtonsContainer, false);
                     newPreview.gameObject.SetActive(true);
                     newPreview.Image.sprite = null;
@@ -109,8 +107,7 @@ public class ShopController : MonoBehaviour
             //color
             for (int i = 0; i < HairPart.Colors.Count; i++)
             {
-                int h = i;
-                Color color = HairPart.Colors[h];
+                Color color = HairPart.Colors[i];
                 PreviewButton newPreview = Instantiate(PreviewPrefab, this.ButtonsContainer, false);
                 newPreview.gameObject.SetActive(true);
                 newPreview.Image.sprite = null;
