@@ -69,14 +69,14 @@ public class ClothesType : MonoBehaviour
     {
         // Saved strings end with "|", so the last entry is an empty string; "a|b|" gives "a", "b"
         // and "".
-        var spl = s.Split('|');
-        var l = new List<string>();
-        foreach (var item in spl)
+        var parts = s.Split('|');
+        var collection = new List<string>();
+        foreach (var item in parts)
         {
-            l.Add(item);
+            collection.Add(item);
         }
 
-        return l;
+        return collection;
     }
 
     /// <summary>
@@ -169,11 +169,11 @@ public class ClothesType : MonoBehaviour
         {
             foreach (GameObject base_item in BaseItems)
             {
-                var img = base_item.GetComponent<SpriteRenderer>();
-                if (img != null)
+                var spriteRenderer = base_item.GetComponent<SpriteRenderer>();
+                if (spriteRenderer != null)
                 {
                     // Colour parsing fails quietly, giving a clear colour for a bad string.
-                    img.color = stringToColor(CurrentColor);
+                    spriteRenderer.color = stringToColor(CurrentColor);
                 }
             }
 
